@@ -1,0 +1,9 @@
+namespace AnimationOrTween
+{
+	public enum EnableCondition
+	{
+		DoNothing = 0,
+		EnableThenPlay = 1,
+		IgnoreDisabledState = 2,
+	}
+}
