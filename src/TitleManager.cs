@@ -350,6 +350,12 @@ public class TitleManager : MonoBehaviour {
 	}
 
 	void checkDaily() {
+		int today = System.DateTime.Now.Year * 10000 + System.DateTime.Now.Month * 100 + System.DateTime.Now.Day;
+		if (PlayerPrefs.GetInt ("day") == today) return;
+		PlayerPrefs.SetInt ("day", today);
+		dailyPanel.SetActive (true);
+		isDaily = true;
+		dailyPanel.GetComponent<DailyReward> ().showReward ();
 	}
 
 	void closeDaily() {
