@@ -19,6 +19,7 @@ public class NativeManager : Singleton<NativeManager>
 
   /* BILLING SERVICE */
   public void Init(){
+    getCountryCode();
   }
 
   /* Puchase Controller */
