@@ -348,11 +348,11 @@ public class MultiManager : MonoBehaviour
         {
             for (int ii = 0; ii < Singleton<Levels>.Instance.h; ii++)
             {
-                if (Singleton<Levels>.Instance.cubes[i, startLine + ii] > 0)
+                if (Singleton<Levels>.Instance.cubes[i, ii] > 0)
                 {
                     // Each level cell is encoded as type * 1000 + hp. For example, 2015 gives type
                     // 2 and hp 15. A value of 0 or less is an empty cell.
-                    int type = Singleton<Levels>.Instance.cubes[i, startLine + ii] / 1000;
+                    int type = Singleton<Levels>.Instance.cubes[i, ii] / 1000;
                     // Types 11 to 15 and 25 are not counted. Clearing them is not needed to win,
                     // and they are left out of the block total shown to both players.
                     if (type == 11 || type == 12 || type == 13 || type == 14 || type == 15 || type == 25)
