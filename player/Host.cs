@@ -91,7 +91,7 @@ public static class Host
         foreach (var label in Engine.SceneObjects.Where(g => g.activeInHierarchy && g.transform.parent?.GetComponent<BRICK>() == null)
                      .Select(g => g.GetComponent<UILabel>()).Where(l => l != null && l.enabled && l.text != ""))
             output.WriteLine("  " + label.transform.parent.name + "/" + label.name + ": " + label.text.Replace("\n", " / "));
-        if (Vars.bricksArr.GetLength(1) > 1)
+        if (BallScript.mode())
             for (int y = 0; y < Vars.bricksArr.GetLength(1); y++)
                 output.WriteLine("  " + string.Concat(Enumerable.Range(0, Vars.bricksArr.GetLength(0))
                     .Select(x => Vars.bricksArr[x, y] ? (Vars.bricksArr[x, y].type * 1000 + Vars.bricksArr[x, y].hp).ToString().PadLeft(6) : "     .")));
