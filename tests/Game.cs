@@ -21,9 +21,15 @@ public abstract class Game : IDisposable
         Engine.log = log.WriteLine;
         PlayerPrefs.path = prefs;
         PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetInt("day", Today);
         Vars.screenWid = 0;
         Vars.selectStage = 0;
+        Vars.isTest = false;
+        Vars.maxStage = 660;
     }
+
+    /// <summary>The title's daily reward is left out unless a test clears this.</summary>
+    protected static int Today => DateTime.Now.Year * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
 
     /// <summary>Starts the program again, keeping PlayerPrefs.</summary>
     protected void Launch()
@@ -43,6 +49,11 @@ public abstract class Game : IDisposable
     protected static GameObject Find(string name) => Host.Find(name);
     protected static string Text(string name) => Find(name).GetComponent<UILabel>().text;
     protected static bool Shown(string name) => Find(name).activeInHierarchy;
+
+    protected static BRICK Brick(int x, int y) => Vars.bricksArr[x, y];
+
+    /// <summary>A turn in which the one ball shot is called back at once and hits nothing.</summary>
+    protected void EmptyTurn(string manager = "GameManager") => Do("tap 360 1000", "send " + manager + " callBall", "wait 1");
 
     protected static int[,] Grid()
     {
