@@ -199,6 +199,9 @@ public static class Scenes
             case "ballPos":
                 go.AddComponent<UISprite>();
                 break;
+            case "remailLine":
+                go.AddComponent<UILabel>();
+                break;
             case "callBallBtn":
             case "replayBtn":
                 Button(go);

@@ -29,4 +29,226 @@ public class PlayTests : Game
 
     static T[] FindObjects<T>() where T : Component =>
         Engine.SceneObjects.Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
+
+    [Fact]
+    public void ClearSavesStarsAndOffersTheNextStage()
+    {
+        PlayerPrefs.SetInt("hpDown", 2);
+        Stage(1);
+        StarObj stars = Find("starObj").GetComponent<StarObj>();
+        Assert.Equal(new[] { 0, 1, 1, 2, 3 }, new[] { 219, 220, 439, 440, 880 }.Select(stars.getStar));
+
+        Do("send GameManager hpDown", "send GameManager hpDown", "wait 2");
+        Assert.True(Shown("result_star"));
+        Assert.True(new[] { "star_1", "star_2", "star_3" }.All(s => Find(s).GetComponent<UISprite>().enabled));
+        Assert.Equal(3, Vars.starArr[0]);
+
+        Do("send GameManager nextStage", "wait 1");
+        Assert.Equal("关 卡   2", Text("stageTxt"));
+        Assert.False(Shown("resultPanel"));
+        Assert.Equal(1005, Grid()[2, 0] / 1000 * 1000 + 5);
+    }
+
+    [Fact]
+    public void HiddenRowsDangerGameOverContinueAndFail()
+    {
+        Stage(6);
+        Assert.Equal("L i n e    :  2", Text("remailLine"));
+        EmptyTurn();
+        Assert.Equal("L i n e    :  1", Text("remailLine"));
+        Assert.Equal(Singleton<Levels>.Instance.cubes[0, 1], Grid()[0, 0]);
+        EmptyTurn();
+        Assert.False(Shown("remailLine"));
+
+        for (int turn = 0; turn < 5; turn++) EmptyTurn();
+        Assert.True(Shown("danger"));
+        EmptyTurn();
+        Do("wait 0.5");
+        Assert.True(Shown("result_continue"));
+        Assert.Equal("50", Text("continueCostTxt"));
+        Assert.True(Shown("resultPanel"));
+
+        Do("send GameManager continueGame");
+        Assert.Contains("ShowMsg", log.ToString());
+        Do("send GameManager puchaseCallBack 7-0", "send GameManager continueGame", "wait 2");
+        Assert.Equal(1150, Vars.coin);
+        Assert.False(Shown("resultPanel"));
+        int[,] grid = Grid();
+        Assert.True(Enumerable.Range(0, 11).All(x => Enumerable.Range(10, 4).All(y => grid[x, y] == 0)));
+
+        while (!Shown("result_continue") || !Shown("resultPanel")) EmptyTurn();
+        Assert.Equal("100", Text("continueCostTxt"));
+        Do("wait 11");
+        Assert.True(Shown("result_fail"));
+        Assert.Equal("关 卡      6", Text("gameResultTxt"));
+        Do("key Escape");
+        Assert.Equal("STAGE", Engine.sceneName);
+    }
+
+    [Fact]
+    public void ItemsThenCoinsThenTheShop()
+    {
+        PlayerPrefs.SetInt("powerUp", 1);
+        PlayerPrefs.SetInt("coin", 150);
+        Stage(1);
+        Do("send GameManager powerUp item_powerUp");
+        Assert.Equal(new[] { 0, 150, 2 }, new[] { Vars.powerUp, Vars.coin, Vars.power });
+        Do("send GameManager add30 item_addBall");
+        Assert.Equal(new[] { 0, 50 }, new[] { Vars.addBall, Vars.coin });
+        Assert.Equal("x   80", Text("ballCountTxt"));
+        int[,] before = Grid();
+        Do("send GameManager hpDown");
+        Assert.Equal(50, Vars.coin);
+        Assert.Equal(before, Grid());
+        Assert.Contains("MainActivity.ShowMsg()", log.ToString());
+
+        Do("tap 360 1000", "wait 0.2");
+        Assert.Equal(Color.red, Find("BALL_0").GetComponent<UISprite>().color);
+        Assert.True(Find("BALL_0").transform.localPosition.y > -496f);
+        Do("send GameManager callBall", "wait 1");
+        Assert.Equal("x   50", Text("ballCountTxt"));
+        Assert.Equal(1, Vars.power);
+        Assert.Equal(new Vector3(0f, -496f, 0f), Find("ballPos").transform.localPosition);
+    }
+
+    [Fact]
+    public void UndoRestoresHpAndGates()
+    {
+        Stage(3);
+        int[,] before = Grid();
+        Assert.Equal(new[] { false, true }, new[] { Brick(1, 1).isOpen, Brick(3, 1).isOpen });
+        Do("tap 360 1000", "wait 1");
+        Assert.NotEqual(before, Grid());
+        Do("send GameManager undo");
+        Assert.Equal(before, Grid());
+        Assert.Equal(new[] { false, true }, new[] { Brick(1, 1).isOpen, Brick(3, 1).isOpen });
+        Assert.Equal(2, Vars.undo);
+        Assert.Equal("x2", Find("undoBtn").transform.Find("itemCountTxt").GetComponent<UILabel>().text);
+
+        PlayerPrefs.SetInt("undo", 0);
+        Stage(3);
+        Do("tap 360 1000", "wait 0.5", "send GameManager undo");
+        Assert.True(Vars.pause);
+        Assert.Contains("ShowMsg", log.ToString());
+    }
+
+    [Fact]
+    public void GatesTurnAndBlocksStay()
+    {
+        Stage(3);
+        BRICK closed = Brick(1, 1), open = Brick(3, 1);
+        Vars.gameManager.Lazer_V(1);
+        Assert.Equal(new[] { 7, 5 }, new[] { closed.hp, open.hp });
+        EmptyTurn();
+        Assert.Equal(new[] { true, false }, new[] { closed.isOpen, open.isOpen });
+        Assert.Equal(new[] { closed, open }, new[] { Brick(1, 2), Brick(3, 2) });
+
+        Stage(5);
+        BRICK block = Brick(1, 1), lockBrick = Brick(1, 3), above = Brick(1, 0), free = Brick(0, 0);
+        EmptyTurn();
+        Assert.Equal(new[] { block, lockBrick, above, free }, new[] { Brick(1, 1), Brick(1, 3), Brick(1, 0), Brick(0, 1) });
+
+        Stage(7);
+        BRICK shut = Brick(1, 1), opened = Brick(3, 1), plain = Brick(0, 0);
+        EmptyTurn();
+        Assert.Equal(new[] { shut, opened, plain }, new[] { Brick(1, 1), Brick(3, 1), Brick(0, 1) });
+        Assert.Equal(new[] { true, false }, new[] { shut.isOpen, opened.isOpen });
+    }
+
+    [Fact]
+    public void LasersAndBombsReach()
+    {
+        Vars.selectStage = 1004;
+        Launch();
+        Do("scene GAME");
+        int[,] before = Grid();
+        Vars.gameManager.Lazer_V(0);
+        Vars.gameManager.Lazer_H(10);
+        Vars.gameManager.bomb(0, 0);
+        Vars.gameManager.bomb(10, 3);
+        Vars.gameManager.bomb(5, 0);
+        Vars.gameManager.bomb(5, 3);
+        int[,] hits = new int[11, 14];
+        for (int x = 0; x < 11; x++) hits[x, 0]++;
+        for (int y = 0; y < 14; y++) hits[10, y]++;
+        foreach (var (x, y) in new[] { (0, 1), (1, 0), (1, 1), (10, 2), (10, 4), (9, 2), (9, 3), (9, 4), (4, 0), (4, 1), (5, 0), (5, 1), (6, 0), (6, 1) })
+            hits[x, y]++;
+        for (int x = 4; x <= 6; x++) for (int y = 2; y <= 4; y++) hits[x, y]++;
+        int[,] after = Grid();
+        for (int x = 0; x < 11; x++)
+            for (int y = 0; y < 14; y++)
+                Assert.Equal(before[x, y] / 1000 == 1 ? before[x, y] - hits[x, y] : before[x, y], after[x, y]);
+    }
+
+    [Theory]
+    [InlineData(1, 48)]
+    [InlineData(1, 1)]
+    public void HpDownTakesAThirdAtLeastThree(int items, int stage)
+    {
+        PlayerPrefs.SetInt("hpDown", items);
+        Stage(stage);
+        int[,] before = Grid();
+        Do("send GameManager hpDown");
+        int[,] after = Grid();
+        for (int x = 0; x < 11; x++)
+            for (int y = 0; y < 14; y++)
+            {
+                int type = before[x, y] / 1000, hp = before[x, y] % 1000;
+                bool counted = type > 0 && (type < 11 || type > 16) && type != 25;
+                int left = hp - System.Math.Max(hp / 3, 3);
+                Assert.Equal(!counted ? before[x, y] : left > 0 ? type * 1000 + left : 0, after[x, y]);
+            }
+    }
+
+    [Theory]
+    [InlineData(0, 40, -60, 1)]
+    [InlineData(0, -40, 60, -1)]
+    [InlineData(40, 0, 150, 2)]
+    [InlineData(-40, 0, 30, -2)]
+    [InlineData(-40, -40, 45, 11)]
+    [InlineData(-40, 40, -45, 12)]
+    [InlineData(40, 40, -135, 13)]
+    [InlineData(40, -40, 135, 14)]
+    public void BounceAtASquaresSidesAndCorners(float dx, float dy, float angle, int expected)
+    {
+        Stage(1);
+        Vector3 v = Bounce(Brick(2, 0), dx, dy, angle);
+        float sx = System.Math.Sign(v.x), sy = System.Math.Sign(v.y);
+        if (expected == 1 || expected == -1) Assert.Equal(expected, sy);
+        else if (expected == 2 || expected == -2) Assert.Equal(expected / 2, sx);
+        else Assert.Equal(new[] { expected == 13 || expected == 14 ? 1 : -1, expected == 12 || expected == 13 ? 1 : -1 }, new[] { (int)sx, (int)sy });
+    }
+
+    [Fact]
+    public void BounceAtTriangleFaces()
+    {
+        Stage(1);
+        Vector3 a = Bounce(Brick(4, 2), 0, 0, -30);
+        Vector3 b = Bounce(Brick(6, 2), 0, 0, -30);
+        Vector3 flat = Bounce(Brick(4, 2), 0, 50, -30);
+        float c = (float)System.Math.Cos(System.Math.PI / 6), s = 0.5f;
+        Assert.Equal(new[] { s, -c }, new[] { a.x, a.y }, new Near());
+        Assert.Equal(new[] { -s, c }, new[] { b.x, b.y }, new Near());
+        Assert.Equal(new[] { c, s }, new[] { flat.x, flat.y }, new Near());
+    }
+
+    /// <summary>A ball at (dx, dy) from the brick, flying at angle, touches it; its direction after.</summary>
+    Vector3 Bounce(BRICK brick, float dx, float dy, float angle)
+    {
+        GameObject ball = Singleton<ObjectPool>.Instance.popBall();
+        ball.transform.localPosition = brick.transform.localPosition + new Vector3(dx, dy, 0f);
+        ball.GetComponent<BallScript>().setVelocity(angle);
+        ball.GetComponent<Collider2D>().enabled = false;
+        brick.SendMessage("OnTriggerEnter2D", ball.GetComponent<Collider2D>());
+        Vector3 from = ball.transform.localPosition;
+        Engine.Frame(0.008f);
+        Vector3 d = ball.transform.localPosition - from;
+        return d / d.magnitude;
+    }
+
+    class Near : System.Collections.Generic.IEqualityComparer<float>
+    {
+        public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-3;
+        public int GetHashCode(float f) => 0;
+    }
 }
