@@ -251,4 +251,104 @@ public class PlayTests : Game
         public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-3;
         public int GetHashCode(float f) => 0;
     }
+
+    [Fact]
+    public void PauseThemeReviewDoubleChanceAndHome()
+    {
+        Stage(1);
+        Do("send GameManager pauseGame", "wait 0.2");
+        Assert.True(Shown("pausePanel") && Vars.pause);
+        Do("key Escape");
+        Assert.False(Shown("pausePanel") || Vars.pause);
+        Do("key Escape");
+        Assert.True(Shown("pausePanel"));
+        Do("send GameManager resumeGame", "wait 0.2");
+        Assert.False(Shown("pausePanel"));
+
+        Do("send GameManager changeDay");
+        Assert.Equal(1, PlayerPrefs.GetInt("colorNum"));
+        Assert.Equal(ColorManager.ballColor[1], Find("ballPos").GetComponent<UISprite>().color);
+        for (int i = 0; i < 7; i++) Do("send GameManager changeDay");
+        Assert.Equal(0, Vars.colorNum);
+
+        Do("send GameManager showReview");
+        Assert.True(Shown("reviewPanel"));
+        Do("key Escape");
+        Assert.False(Shown("reviewPanel"));
+        Do("send GameManager showReview");
+        Assert.False(Shown("reviewPanel"));
+
+        Stage(20);
+        Do("send GameManager gameOver", "wait 1.2", "send GameManager closeContinuePanel");
+        Assert.True(Shown("result_fail"));
+        Assert.False(Shown("doubleChanceObj"));
+        Do("send GameManager replay", "wait 1", "send GameManager gameOver", "wait 1.2");
+        Assert.True(Shown("doubleChanceObj"));
+        Assert.Equal("￥10.00", Text("doubleChanceCostTxt"));
+        Do("send GameManager goHome", "wait 0.2");
+        Assert.Equal("STAGE", Engine.sceneName);
+    }
+
+    [Fact]
+    public void EveryMapLoadsAndShowsItsRows()
+    {
+        Launch();
+        Do("scene GAME");
+        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "map")))
+        {
+            int n = int.Parse(System.IO.Path.GetFileNameWithoutExtension(file));
+            string[] lines = System.IO.File.ReadAllLines(file);
+            LitJson.JsonData head = LitJson.JsonMapper.ToObject(lines[0]), stars = LitJson.JsonMapper.ToObject(lines[1]);
+            Vars.selectStage = n;
+            Levels levels = Singleton<Levels>.Instance;
+            levels.Load(n);
+            Assert.Equal(new[] { (int)head["w"], (int)head["h"], (int)head["show"], (int)stars["star_1"], (int)stars["star_2"], (int)stars["star_3"] },
+                new[] { levels.w, levels.h, levels.showLine, levels.star_1, levels.star_2, levels.star_3 });
+            Assert.True(levels.showLine <= 10);
+            int[,] grid = Grid();
+            for (int y = 0; y < levels.showLine; y++)
+            {
+                int[] row = lines[2 + levels.startLine + y].TrimEnd(',').Split(',').Select(int.Parse).ToArray();
+                Assert.Equal(row.Select(v => v / 1000 == 23 || v / 1000 == 27 ? v - 1000 : v), Enumerable.Range(0, 11).Select(x => grid[x, y]));
+            }
+            Assert.Equal("关 卡   " + n, Text("stageTxt"));
+        }
+    }
+
+    [Fact]
+    public void TesterStagesComeOverHttp()
+    {
+        var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        server.Start();
+        System.Environment.SetEnvironmentVariable("http_proxy", "http://" + server.LocalEndpoint);
+        string map = "{\"w\":11,\"h\":1,\"show\":1}\n{\"star_1\":10,\"star_2\":20,\"star_3\":40}\n" + string.Concat(Enumerable.Repeat("1007,", 11)) + "\n";
+        var requests = new System.Collections.Generic.List<string>();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int i = 0; i < 2; i++)
+                using (var client = server.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    string request = new System.IO.StreamReader(stream).ReadLine();
+                    requests.Add(request);
+                    string body = request.Contains("/1.txt") ? map : "";
+                    byte[] reply = System.Text.Encoding.UTF8.GetBytes((body == "" ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") +
+                        "\r\nContent-Length: " + System.Text.Encoding.UTF8.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body);
+                    stream.Write(reply, 0, reply.Length);
+                }
+        });
+        Vars.isTest = true;
+        Vars.selectStage = 1;
+        Launch();
+        Do("scene GAME", "wait 0.1");
+        Assert.Equal("GET http://levels.example/BRICK_BREAKE2/1.txt HTTP/1.1", requests[0]);
+        Assert.True(Enumerable.Range(0, 11).All(x => Grid()[x, 0] == 1007));
+
+        Vars.selectStage = 2;
+        Do("send GameManager loadStage", "wait 0.1");
+        Assert.Equal("GET http://levels.example/BRICK_BREAKE2/2.txt HTTP/1.1", requests[1]);
+        Assert.Contains("ERROR ----", log.ToString());
+        Assert.Equal("关 卡   1", Text("stageTxt"));
+        server.Stop();
+    }
 }
