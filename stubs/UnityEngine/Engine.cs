@@ -119,7 +119,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in Live().Where(g => !g.transform.Root().gameObject.keep)) Kill(g, true);
-            foreach (var g in objects) g.destroyed = true;
+            foreach (var g in objects)
+            {
+                g.destroyed = true;
+                foreach (var c in g.components) c.destroyed = true;
+            }
             objects.Clear(); timers.Clear(); coroutines.Clear(); destroys.Clear(); touching.Clear(); errors.Clear();
             nextScene = null; quit = false; sceneName = "";
             Time.Reset();
