@@ -264,6 +264,9 @@ public class PlayTests : Game
         Assert.True(Shown("pausePanel"));
         Do("send GameManager resumeGame", "wait 0.2");
         Assert.False(Shown("pausePanel"));
+        Engine.ApplicationPause(true);
+        Assert.True(Shown("pausePanel"));
+        Do("key Escape");
 
         Do("send GameManager changeDay");
         Assert.Equal(1, PlayerPrefs.GetInt("colorNum"));

@@ -125,7 +125,7 @@ namespace UnityEngine
                 foreach (var c in g.components) c.destroyed = true;
             }
             objects.Clear(); timers.Clear(); coroutines.Clear(); destroys.Clear(); touching.Clear(); errors.Clear();
-            nextScene = null; quit = false; sceneName = "";
+            nextScene = null; quit = false; sceneName = ""; fixedTime = 0f;
             Time.Reset();
             Input.EndFrame();
         }
