@@ -47,9 +47,9 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
     public GooglePlayer player = new GooglePlayer();
 }
 
-public enum GP_RTM_RoomStatus { ROOM_STATUS_INVITING, ROOM_STATUS_AUTO_MATCHING, ROOM_STATUS_CONNECTING, ROOM_STATUS_ACTIVE, ROOM_STATUS_DELETED }
-public enum GP_RTM_PackageType { RELIABLE, UNRELIABLE }
-public enum GP_GamesStatusCodes { STATUS_OK, STATUS_NETWORK_ERROR_OPERATION_FAILED }
+public enum GP_RTM_RoomStatus { ROOM_STATUS_AUTO_MATCHING, ROOM_STATUS_ACTIVE, ROOM_STATUS_DELETED }
+public enum GP_RTM_PackageType { RELIABLE }
+public enum GP_GamesStatusCodes { STATUS_OK }
 
 public class GP_RTM_Room
 {
@@ -58,7 +58,6 @@ public class GP_RTM_Room
 
 public class GP_RTM_Result
 {
-    public GP_GamesStatusCodes status;
 }
 
 public class GP_RTM_Network_Package

@@ -24,7 +24,7 @@ public class UISprite : UIWidget
 
 public class UILabel : UIWidget
 {
-    public enum Effect { None, Shadow, Outline, Outline8 }
+    public enum Effect { None, Outline8 }
 
     public string text = "";
     public int fontSize = 30;

@@ -52,6 +52,16 @@ public abstract class Game : IDisposable
 
     protected static BRICK Brick(int x, int y) => Vars.bricksArr[x, y];
 
+    /// <summary>Aims at the plain brick lowest on the board, nearest the middle, a little right of its
+    /// centre (a ball that flies straight up can bounce between the top wall and a bounce-up item for good).</summary>
+    protected void ShootAtABrick()
+    {
+        int[,] grid = Grid();
+        var (x, y) = (from cx in Enumerable.Range(0, 11) from cy in Enumerable.Range(0, 14) where grid[cx, cy] / 1000 == 1
+                      orderby cy descending, Math.Abs(cx - 5) select (cx, cy)).First();
+        Do("tap " + (45 + 65 * x) + " " + (950 - 65 * y));
+    }
+
     /// <summary>A turn in which the one ball shot is called back at once and hits nothing.</summary>
     protected void EmptyTurn(string manager = "GameManager") => Do("tap 360 1000", "send " + manager + " callBall", "wait 1");
 

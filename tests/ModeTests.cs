@@ -13,8 +13,8 @@ public class ModeTests : Game
         Launch();
         Do("send TitleManager goAcade");
         Assert.Equal("x   1", Text("ballCountTxt"));
-        int x = Enumerable.Range(0, 11).First(i => Grid()[i, 0] == 1001);
-        Do("tap " + (360 - 325 + 65 * x) + " 950", "wait 4");
+        ShootAtABrick();
+        Do("wait 4");
         int score = int.Parse(Text("scoreTxt"));
         Assert.True(score > 0);
         while (!Shown("resultPanel")) EmptyTurn("ClassicManager");
@@ -52,8 +52,8 @@ public class ModeTests : Game
         Assert.InRange(Vars.bricksArr.Cast<BRICK>().Count(b => b), 30, 90);
         Assert.InRange(Singleton<Levels>.Instance.star_3, 1, 99999);
         Assert.Equal("x100", Text("ballCountTxt"));
-        Do("tap 405 1000");
-        for (int i = 0; i < 60 && !Shown("resultPanel"); i++) Do("wait 1");
+        ShootAtABrick();
+        Do("wait 8", "send OneShotManager callBall", "wait 3");
         int score = int.Parse(Text("scoreTxt"));
         Assert.True(score > 0);
         Assert.Equal(new[] { score, score }, new[] { int.Parse(Text("bestTxt")), PlayerPrefs.GetInt("oneShotBest") });
@@ -89,7 +89,8 @@ public class ModeTests : Game
         Assert.Equal(new[] { "Rival", "0/" + blocks }, new[] { Find("info_you2").transform.Find("name").GetComponent<UILabel>().text, Count("info_you2") });
         Assert.Equal(levels.cubes[0, levels.startLine], Grid()[0, 0]);
 
-        Do("tap 405 1000", "wait 3");
+        ShootAtABrick();
+        Do("wait 3");
         Assert.Contains("REMOVE$1", Room.sent);
         Do("peer REMOVE$4");
         Assert.Equal("4/" + blocks, Count("info_you2"));
@@ -135,7 +136,8 @@ public class ModeTests : Game
     public void DuelTimerDecidesByCount(int more, string result)
     {
         Match();
-        Do("tap 405 1000", "wait 10");
+        ShootAtABrick();
+        Do("wait 10");
         int mine = int.Parse(Count("info_me2").Split('/')[0]);
         Assert.True(mine > 0);
         Do("peer REMOVE$" + (mine + more), "wait 100");

@@ -12,7 +12,7 @@ namespace UnityEngine
             new AudioClip { name = name, length = (float)lengthSamples / frequency };
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     /// <summary>Plays nothing; keeps the settings and whether it is playing.</summary>
     public sealed class AudioSource : Behaviour
@@ -42,38 +42,43 @@ namespace UnityEngine
 
     public abstract class Collider2D : Behaviour
     {
-        internal Vector3 Center => transform.position;
-        internal Vector3 Scale => transform.lossyScale;
+        /// <summary>Where the collider is in world space: a circle when r is above zero, else a box of
+        /// half sizes w and h.</summary>
+        internal struct Shape { internal float x, y, w, h, r; }
 
-        internal bool Overlaps(Collider2D other)
+        internal abstract Shape Measure();
+
+        internal static bool Overlap(Shape a, Shape b)
         {
-            if (this is CircleCollider2D c) return c.Touches(other);
-            if (other is CircleCollider2D oc) return oc.Touches(this);
-            var a = (BoxCollider2D)this;
-            var b = (BoxCollider2D)other;
-            return Math.Abs(a.Center.x - b.Center.x) * 2 < a.Width + b.Width && Math.Abs(a.Center.y - b.Center.y) * 2 < a.Height + b.Height;
+            if (a.r <= 0f && b.r > 0f) return Overlap(b, a);
+            float dx = Math.Abs(a.x - b.x), dy = Math.Abs(a.y - b.y);
+            if (a.r > 0f && b.r > 0f) return dx * dx + dy * dy < (a.r + b.r) * (a.r + b.r);
+            if (a.r <= 0f) return dx < a.w + b.w && dy < a.h + b.h;
+            dx = Math.Max(dx - b.w, 0f);
+            dy = Math.Max(dy - b.h, 0f);
+            return dx * dx + dy * dy < a.r * a.r;
         }
     }
 
     public sealed class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1f, 1f);
-        internal float Width => Math.Abs(size.x * Scale.x);
-        internal float Height => Math.Abs(size.y * Scale.y);
+
+        internal override Shape Measure()
+        {
+            Vector3 p = transform.position, s = transform.lossyScale;
+            return new Shape { x = p.x, y = p.y, w = Math.Abs(size.x * s.x) / 2, h = Math.Abs(size.y * s.y) / 2 };
+        }
     }
 
     public sealed class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
-        float Radius => radius * Math.Max(Math.Abs(Scale.x), Math.Abs(Scale.y));
 
-        internal bool Touches(Collider2D other)
+        internal override Shape Measure()
         {
-            Vector3 d = other.Center - Center;
-            if (other is CircleCollider2D c) return d.magnitude < Radius + c.Radius;
-            var box = (BoxCollider2D)other;
-            float dx = Math.Max(Math.Abs(d.x) - box.Width / 2, 0f), dy = Math.Max(Math.Abs(d.y) - box.Height / 2, 0f);
-            return dx * dx + dy * dy < Radius * Radius;
+            Vector3 p = transform.position, s = transform.lossyScale;
+            return new Shape { x = p.x, y = p.y, r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)) };
         }
     }
 

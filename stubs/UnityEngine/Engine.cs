@@ -209,13 +209,24 @@ namespace UnityEngine
             return null;
         }
 
+        static readonly Dictionary<(Type, string), MethodInfo> lifecycle = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>Calls a lifecycle method (Start, Update, OnTriggerEnter2D, ...) if the script has one.</summary>
         static void Call(MonoBehaviour b, string name, params object[] args)
         {
-            for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            MethodInfo m = Lifecycle(b.GetType(), name);
+            if (m != null) Call(b, m, args.Length == 0 ? null : args);
+        }
+
+        static MethodInfo Lifecycle(Type type, string name)
+        {
+            if (!lifecycle.TryGetValue((type, name), out MethodInfo m))
             {
-                MethodInfo m = t.GetMethod(name, Any | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
-                if (m != null) { Call(b, m, args.Length == 0 ? null : args); return; }
+                for (Type t = type; m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    m = t.GetMethods(Any | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name);
+                lifecycle[(type, name)] = m;
             }
+            return m;
         }
 
         internal static void Call(MonoBehaviour b, MethodInfo m, object[] args)
@@ -224,10 +235,7 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
-        static readonly Dictionary<Type, bool> triggerReceivers = new Dictionary<Type, bool>();
-
-        static bool ReceivesTrigger(GameObject g) => g.components.Any(c => c is MonoBehaviour && (triggerReceivers.TryGetValue(c.GetType(), out bool r) ? r
-            : triggerReceivers[c.GetType()] = c.GetType().GetMethods(Any).Any(m => m.Name == "OnTriggerEnter2D")));
+        static bool ReceivesTrigger(GameObject g) => g.components.Any(c => c is MonoBehaviour && Lifecycle(c.GetType(), "OnTriggerEnter2D") != null);
 
         // ---- Instantiate ----
 
@@ -303,6 +311,7 @@ namespace UnityEngine
             var colliders = Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
             var moving = colliders.Select(c => c.GetComponent<Rigidbody2D>() != null).ToList();
             var receives = colliders.Select(c => ReceivesTrigger(c.gameObject)).ToList();
+            var shapes = colliders.Select(c => c.Measure()).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -310,7 +319,7 @@ namespace UnityEngine
                 for (int j = 0; j < colliders.Count; j++)
                 {
                     if ((moving[j] && j <= i) || (!receives[i] && !receives[j]) || colliders[j].gameObject == colliders[i].gameObject) continue;
-                    if (colliders[i].Overlaps(colliders[j])) now.Add((colliders[i], colliders[j]));
+                    if (Collider2D.Overlap(shapes[i], shapes[j])) now.Add((colliders[i], colliders[j]));
                 }
             }
             var began = now.Where(p => !touching.Contains(p)).ToList();

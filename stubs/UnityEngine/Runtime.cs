@@ -30,7 +30,7 @@ namespace UnityEngine
         public static int height { get; set; } = 1280;
     }
 
-    public enum KeyCode { None, Escape, Return, Space, Alpha0, Alpha1, Alpha2, Alpha3 }
+    public enum KeyCode { None, Escape, Alpha0, Alpha2 }
 
     public static class Input
     {
@@ -141,19 +141,14 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
     public enum TextureFormat { RGB24 }
 
     public class Texture2D : Texture
     {
         public byte[] data;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { }
         /// <summary>Nothing is drawn, so the pixels read are blank.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
@@ -180,7 +175,7 @@ namespace UnityEngine
             catch (Exception e) { error = e.Message; }
         }
 
-        public Texture2D texture => new Texture2D(2, 2) { data = bytes };
+        public Texture2D texture => new Texture2D(2, 2, TextureFormat.RGB24, false) { data = bytes };
     }
 }
 
