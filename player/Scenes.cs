@@ -34,11 +34,12 @@ public static class Scenes
         Engine.RegisterScene("TITLE", () => Build("TitleManager", typeof(TitleManager)));
         Engine.RegisterScene("STAGE", () => Build("SelectStagePanel", typeof(SelectStagePanel)));
         Engine.RegisterScene("GAME", () => Build("GameManager", typeof(GameManager)));
-        Engine.RegisterScene("CLASSIC", () => Build("ClassicManager", typeof(ClassicManager), ui => Label(ui, "stageTxt")));
-        Engine.RegisterScene("ONESHOT", () => Build("OneShotManager", typeof(OneShotManager), ui =>
+        Engine.RegisterScene("CLASSIC", () => Build("ClassicManager", typeof(ClassicManager), made => Label(made["uipanel"], "stageTxt")));
+        Engine.RegisterScene("ONESHOT", () => Build("OneShotManager", typeof(OneShotManager), made =>
         {
-            Label(ui, "titleTxt");
-            Label(ui, "titleTxt (1)");
+            Label(made["uipanel"], "titleTxt");
+            Label(made["uipanel"], "titleTxt (1)");
+            Label(made["resultPanel"], "curScoreTxt (1)");
         }));
         Engine.RegisterScene("MULTI", () => Build("MultiManager", typeof(MultiManager)));
     }
@@ -151,7 +152,7 @@ public static class Scenes
 
     /// <summary>The manager's object, named as the code finds it, with an object for each of its
     /// public object fields, then the fields filled.</summary>
-    static void Build(string name, Type managerType, Action<GameObject> extra = null)
+    static void Build(string name, Type managerType, Action<Dictionary<string, GameObject>> extra = null)
     {
         var root = new GameObject(name);
         var fields = managerType.GetFields(BindingFlags.Public | BindingFlags.Instance)
@@ -170,8 +171,7 @@ public static class Scenes
         }
 
         foreach (FieldInfo f in fields.Where(f => !prefabs.ContainsKey(f.Name))) Make(f.Name);
-        if (made.TryGetValue("uipanel", out GameObject ui)) extra?.Invoke(ui);
-        if (made.TryGetValue("resultPanel", out GameObject result) && managerType == typeof(OneShotManager)) Label(result, "curScoreTxt (1)");
+        extra?.Invoke(made);
 
         Component manager = root.AddComponent(managerType);
         foreach (FieldInfo f in fields)

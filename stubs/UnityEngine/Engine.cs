@@ -96,7 +96,7 @@ namespace UnityEngine
             foreach (var d in destroys.Where(d => d.due <= Time.time).ToList())
             {
                 destroys.Remove(d);
-                Kill(d.obj, true);
+                Kill(d.obj);
             }
             Input.EndFrame();
             if (nextScene != null) LoadNow();
@@ -118,7 +118,7 @@ namespace UnityEngine
         /// <summary>Drops everything, as a new start of the program does; scene objects get OnDestroy.</summary>
         public static void Reset()
         {
-            foreach (var g in Live().Where(g => !g.transform.Root().gameObject.keep)) Kill(g, true);
+            foreach (var g in Live().Where(g => !g.transform.Root().gameObject.keep)) Kill(g);
             foreach (var g in objects)
             {
                 g.destroyed = true;
@@ -137,7 +137,7 @@ namespace UnityEngine
             string name = nextScene;
             nextScene = null;
             if (!scenes.TryGetValue(name, out Action build)) { Debug.LogError("Scene " + name + " is not registered"); return; }
-            foreach (var g in Live().Where(g => g.transform.parent == null && !g.keep)) Kill(g, true);
+            foreach (var g in Live().Where(g => g.transform.parent == null && !g.keep)) Kill(g);
             sceneName = name;
             loading = true;
             try { build(); }
@@ -172,13 +172,13 @@ namespace UnityEngine
             destroys.Add((obj, Time.time + delay));
         }
 
-        static void Kill(Object obj, bool callbacks)
+        static void Kill(Object obj)
         {
             if (obj == null) return;
             if (obj is GameObject g)
             {
-                foreach (Transform child in g.transform) Kill(child.gameObject, callbacks);
-                foreach (var c in g.components.ToList()) Kill(c, callbacks);
+                foreach (Transform child in g.transform) Kill(child.gameObject);
+                foreach (var c in g.components.ToList()) Kill(c);
                 g.transform.parent?.children.Remove(g.transform);
                 g.transform.parentTransform = null;
                 objects.Remove(g);
@@ -186,7 +186,7 @@ namespace UnityEngine
                 return;
             }
             var comp = (Component)obj;
-            if (callbacks && comp is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
+            if (comp is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
             comp.gameObject.components.Remove(comp);
             comp.destroyed = true;
         }
@@ -239,14 +239,13 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Transform Clone(Transform original, Transform parent)
+        internal static Transform Clone(Transform original)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             Transform copy = CopyTree(original, map);
             copy.name = original.name + "(Clone)";
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
-            copy.parent = parent;
             if (copy.gameObject.activeInHierarchy) AwakeTree(copy);
             return copy;
         }

@@ -24,7 +24,7 @@ namespace UnityEngine
         public override string ToString() => name;
 
         /// <summary>Clones a whole GameObject tree; references inside the tree point at the copies.</summary>
-        public static Object Instantiate(Object original) => Engine.Clone(((GameObject)original).transform, null).gameObject;
+        public static Object Instantiate(Object original) => Engine.Clone(((GameObject)original).transform).gameObject;
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
