@@ -24,15 +24,8 @@ namespace UnityEngine
             catch (ArgumentException) { return RegionInfo.CurrentRegion.TwoLetterISORegionName; }
         }
 
-        public void Dispose() { }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
         /// <summary>Who asked for a purchase: the object that the store's answer goes to.</summary>
         static readonly string[] buyers = { "TitleManager", "ClassicManager", "OneShotManager", "GameManager", "NativeManager" };
-
-        public AndroidJavaClass(string className) : base(className) { }
 
         public void CallStatic(string methodName, params object[] args)
         {
@@ -45,6 +38,13 @@ namespace UnityEngine
                 buyer?.SendMessage("puchaseFailed");
             }
         }
+
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
