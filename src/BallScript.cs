@@ -72,6 +72,7 @@ public class BallScript : MonoBehaviour
 
 	void bounce(int code)
 	{
+		Singleton<AudioManager>.Instance.PlayBounce(Vars.soundSource.getSnd("snd_bounce"), 1f);
 		float x = Mathf.Abs(velocity.x);
 		float y = Mathf.Abs(velocity.y);
 		switch (code)
