@@ -55,7 +55,17 @@ public static class Host
                     output.WriteLine("no object " + arg);
                     break;
                 }
+                if (words[2] == "puchaseComplete" || words[2] == "puchaseCallBack")
+                {
+                    output.WriteLine("only the store sends " + words[2]);
+                    break;
+                }
                 target.SendMessage(words[2], words.Length > 3 ? (object)Find(words[3]) ?? words[3] : null);
+                Settle();
+                break;
+            case "background":
+                Engine.ApplicationPause(true);
+                Engine.ApplicationPause(false);
                 Settle();
                 break;
             case "scene":
