@@ -170,5 +170,17 @@ public class ModeTests : Game
         Do("wait 1");
         Assert.Null(audio.PlayBounce(bounce, 1f));
         Assert.Equal(0f, audio.Play(bounce, 1f).volume);
+
+        PlayerPrefs.SetInt("snd", 0);
+        Stage(1);
+        ShootAtABrick();
+        Do("wait 1");
+        audio = Singleton<AudioManager>.Instance;
+        Assert.Equal(new[] { "snd_bounce", "snd_bounce", "snd_bounce" }, new[] { audio.bounce1, audio.bounce2, audio.bounce3 }.Select(s => s?.clip.name));
+        PlayerPrefs.SetInt("snd", 1);
+        Stage(1);
+        ShootAtABrick();
+        Do("wait 1");
+        Assert.Null(GameObject.Find("Audio: snd_bounce"));
     }
 }

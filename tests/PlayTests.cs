@@ -70,7 +70,8 @@ public class PlayTests : Game
 
         Do("send GameManager continueGame");
         Assert.Contains("ShowMsg", log.ToString());
-        Do("send GameManager puchaseCallBack 7-0", "send GameManager continueGame", "wait 2");
+        Find("GameManager").SendMessage("puchaseCallBack", "7-0");
+        Do("send GameManager continueGame", "wait 2");
         Assert.Equal(1150, Vars.coin);
         Assert.False(Shown("resultPanel"));
         int[,] grid = Grid();
@@ -264,7 +265,7 @@ public class PlayTests : Game
         Assert.True(Shown("pausePanel"));
         Do("send GameManager resumeGame", "wait 0.2");
         Assert.False(Shown("pausePanel"));
-        Engine.ApplicationPause(true);
+        Do("background");
         Assert.True(Shown("pausePanel"));
         Do("key Escape");
 
