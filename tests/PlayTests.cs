@@ -306,6 +306,7 @@ public class PlayTests : Game
             Vars.selectStage = n;
             Levels levels = Singleton<Levels>.Instance;
             levels.Load(n);
+            Engine.Frame(Host.FrameTime);
             Assert.Equal(new[] { (int)head["w"], (int)head["h"], (int)head["show"], (int)stars["star_1"], (int)stars["star_2"], (int)stars["star_3"] },
                 new[] { levels.w, levels.h, levels.showLine, levels.star_1, levels.star_2, levels.star_3 });
             Assert.True(levels.showLine <= 10);
