@@ -1237,6 +1237,7 @@ public class ClassicManager : MonoBehaviour
 
 	void setDay()
 	{
+		dayImg.color = ColorManager.bgColor[Vars.colorNum];
 	}
 
 	void setItem()

@@ -83,5 +83,9 @@ class ColorManager
 	public static float b = 0.0f;
 
 	public static void makeColor(){
+		r = (maxColor[Vars.colorNum].r - minColor[Vars.colorNum].r) / endNum;
+		g = (maxColor[Vars.colorNum].g - minColor[Vars.colorNum].g) / endNum;
+		b = (maxColor[Vars.colorNum].b - minColor[Vars.colorNum].b) / endNum;
+		stepColor = new Color(r,g,b,0);
 	}
 }

@@ -1813,6 +1813,7 @@ public class GameManager : MonoBehaviour {
 	}
 	void setDay()
 	{
+		dayImg.color = ColorManager.bgColor[Vars.colorNum];
 	}
 
 	#endregion

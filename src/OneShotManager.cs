@@ -1128,6 +1128,7 @@ public class OneShotManager : MonoBehaviour
 
     void setDay()
     {
+        dayImg.color = ColorManager.bgColor[Vars.colorNum];
     }
     #endregion
 

@@ -88,6 +88,12 @@ public class ModeTests : Game
         Assert.False(Shown("connectPanel"));
         Assert.Equal(new[] { "Rival", "0/" + blocks }, new[] { Find("info_you2").transform.Find("name").GetComponent<UILabel>().text, Count("info_you2") });
         Assert.Equal(levels.cubes[0, levels.startLine], Grid()[0, 0]);
+        var counted = Vars.bricksArr.Cast<BRICK>().Where(b => b && !new[] { 11, 12, 13, 14, 15, 25 }.Contains(b.type)).OrderBy(b => b.hp).ToList();
+        Color min = ColorManager.minColor[0], max = ColorManager.maxColor[0], strongest = counted.Last().img.color, weaker = counted.First().img.color;
+        Assert.True(counted.First().hp < counted.Last().hp);
+        Assert.Equal(new[] { max.r, max.g, max.b, 1f }, new[] { strongest.r, strongest.g, strongest.b, strongest.a }, new PlayTests.Near());
+        Assert.All(new[] { (min.r, weaker.r, max.r), (min.g, weaker.g, max.g), (min.b, weaker.b, max.b) },
+            c => Assert.True(c.Item2 < System.Math.Max(c.Item1, c.Item3) && c.Item2 > System.Math.Min(c.Item1, c.Item3)));
 
         ShootAtABrick();
         Do("wait 3");

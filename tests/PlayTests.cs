@@ -247,7 +247,7 @@ public class PlayTests : Game
         return d / d.magnitude;
     }
 
-    class Near : System.Collections.Generic.IEqualityComparer<float>
+    internal class Near : System.Collections.Generic.IEqualityComparer<float>
     {
         public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-3;
         public int GetHashCode(float f) => 0;
@@ -272,6 +272,7 @@ public class PlayTests : Game
         Do("send GameManager changeDay");
         Assert.Equal(1, PlayerPrefs.GetInt("colorNum"));
         Assert.Equal(ColorManager.ballColor[1], Find("ballPos").GetComponent<UISprite>().color);
+        Assert.Equal(ColorManager.bgColor[1], Find("dayImg").GetComponent<UISprite>().color);
         for (int i = 0; i < 7; i++) Do("send GameManager changeDay");
         Assert.Equal(0, Vars.colorNum);
 
