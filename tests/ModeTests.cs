@@ -83,12 +83,13 @@ public class ModeTests : Game
     {
         int stage = Match();
         Levels levels = Singleton<Levels>.Instance;
-        int blocks = levels.cubes.Cast<int>().Count(v => v > 0 && !new[] { 11, 12, 13, 14, 15, 25 }.Contains(v / 1000));
+        int[] uncounted = { 11, 12, 13, 14, 15, 25 };
+        int blocks = levels.cubes.Cast<int>().Count(v => v > 0 && !uncounted.Contains(v / 1000));
         Assert.True(levels.startLine > 0);
         Assert.False(Shown("connectPanel"));
         Assert.Equal(new[] { "Rival", "0/" + blocks }, new[] { Find("info_you2").transform.Find("name").GetComponent<UILabel>().text, Count("info_you2") });
         Assert.Equal(levels.cubes[0, levels.startLine], Grid()[0, 0]);
-        var counted = Vars.bricksArr.Cast<BRICK>().Where(b => b && !new[] { 11, 12, 13, 14, 15, 25 }.Contains(b.type)).OrderBy(b => b.hp).ToList();
+        var counted = Vars.bricksArr.Cast<BRICK>().Where(b => b && !uncounted.Contains(b.type)).OrderBy(b => b.hp).ToList();
         Color min = ColorManager.minColor[0], max = ColorManager.maxColor[0], strongest = counted.Last().img.color, weaker = counted.First().img.color;
         Assert.True(counted.First().hp < counted.Last().hp);
         Assert.Equal(new[] { max.r, max.g, max.b, 1f }, new[] { strongest.r, strongest.g, strongest.b, strongest.a }, new PlayTests.Near());
