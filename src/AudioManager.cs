@@ -235,9 +235,8 @@ public class AudioManager : Singleton<AudioManager>
             AudioSource audioSource = this.soundObj.AddComponent<AudioSource>();
             this.SetSource(ref audioSource, music, volume, true);
             this._activeMusic = audioSource;
-            // The first start checks the sound flag (snd), while a track change and Update check
-            // the music flag (bgm). Update overrides this value on the next frame.
-            if (Vars.snd == 1)
+            // The first start, a track change and Update all check the music flag (bgm).
+            if (Vars.bgm == 1)
             {
                 this._activeMusic.volume = 0f;
             }

@@ -55,6 +55,7 @@ public class GuideLine : MonoBehaviour
             posY += 40 * Mathf.Sin(a);
 
             _posX = posX;
+            points[i].transform.localEulerAngles = new Vector3(0, 0, angle);
             // Walls are at +r and -r in world terms, shifted by the launch x; e.g. r=350, _x=50,
             // posX=340 gives wall 300 and mirrored x 260.
             if (posX > r - _x)
