@@ -1024,7 +1024,7 @@ public class ClassicManager : MonoBehaviour
 
 	void checkContinueGuage()
 	{
-		continueGauge.fillAmount = continueTimer / 7;
+		continueGauge.fillAmount = continueTimer / 10;
 		if (continueTimer <= 0)
 		{
 			continueClose();
@@ -1522,6 +1522,7 @@ public class ClassicManager : MonoBehaviour
 			if (Vars.coin < 50) {
 				Vars.pause = true;
 				isPause = true;
+				pausePanel.SetActive(true);
 
 				shopInit();
 				return;

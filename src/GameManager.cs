@@ -356,7 +356,7 @@ public class GameManager : MonoBehaviour {
 		{
 			for(int j=0;j<1;j++)
 			{
-				if(Singleton<Levels>.Instance.cubes[i,startLine] > 0)
+				if(Singleton<Levels>.Instance.cubes[i,startLine] > 0 && Vars.bricksArr[i,0] == null)
 				{
 					makeType = Singleton<Levels>.Instance.cubes[i,startLine + j] / 1000;
 					maekHp = Singleton<Levels>.Instance.cubes[i,startLine + j] % 1000;
@@ -1235,6 +1235,7 @@ public class GameManager : MonoBehaviour {
 			{
 				Vars.pause = true;
 				isPause = true;
+				pausePanel.SetActive(true);
 				shopInit();
 				return;
 			}
@@ -1449,7 +1450,7 @@ public class GameManager : MonoBehaviour {
 
 	void checkContinueGuage()
 	{
-		continueGauge.fillAmount = (continueTimer) / 7f;
+		continueGauge.fillAmount = (continueTimer) / 10f;
 
 		if(continueTimer <= 0f)
 		{
@@ -1522,7 +1523,7 @@ public class GameManager : MonoBehaviour {
 			brickArr.Remove(removeBricks[i]);
 
 			Destroy(removeBricks[i]);
-			if(brickArr.Count == 0)
+			if(brickArr.Count == 0 && startLine == 0)
 			{
 				isClear = true;
 				StartCoroutine(stageClear());
@@ -1530,8 +1531,11 @@ public class GameManager : MonoBehaviour {
 		}
 		danger.SetActive(false);
 		yield return new WaitForSeconds(1f);
-		gameEnd = false;
-		isShot = false;
+		if(!isClear)
+		{
+			gameEnd = false;
+			isShot = false;
+		}
 	}
 
 	IEnumerator stageClear()

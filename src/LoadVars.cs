@@ -103,11 +103,13 @@ public class LoadVars : Singleton<LoadVars>
 
     void Update()
     {
+#if UNITY_EDITOR
         if (Input.GetKeyDown(KeyCode.Alpha0))
         {
             Debug.Log("remove data");
             PlayerPrefs.DeleteAll();
         }
+#endif
     }
 
     /// <summary>

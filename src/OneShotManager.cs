@@ -602,7 +602,6 @@ public class OneShotManager : MonoBehaviour
                 ballList[i].callHome(new Vector3(ballPos.transform.localPosition.x, -496, 0));
             }
         }
-        isShot = false;
 
     }
 

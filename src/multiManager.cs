@@ -254,9 +254,9 @@ public class MultiManager : MonoBehaviour
             info_you1.transform.Find("name").GetComponent<UILabel>().text = str;
             info_you2.transform.Find("name").GetComponent<UILabel>().text = str;
             info_you3.transform.Find("name").GetComponent<UILabel>().text = str;
-            info_you1.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1] + "-hd";
-            info_you2.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1] + "-hd";
-            info_you3.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1] + "-hd";
+            info_you1.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1].ToLower() + "-hd";
+            info_you2.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1].ToLower() + "-hd";
+            info_you3.transform.Find("country").GetComponent<UISprite>().spriteName = arr[1].ToLower() + "-hd";
             // "NULL" has four characters, so a length over 5 means a real icon URL was sent.
             if (arr[3].Length > 5)
             {
@@ -471,9 +471,9 @@ public class MultiManager : MonoBehaviour
         {
             for (int ii = 0; ii < 1; ii++)
             {
-                // This adds only one new row, always at grid row 0. It relies on resetShot having
-                // shifted the column down first, which leaves row 0 free.
-                if (Singleton<Levels>.Instance.cubes[i, startLine] > 0)
+                // This adds only one new row, always at grid row 0. A column held up by a type
+                // 24-26 brick can still fill row 0, and then that cell gets no new brick.
+                if (Singleton<Levels>.Instance.cubes[i, startLine] > 0 && Vars.bricksArr[i, 0] == null)
                 {
 
                     makeType = Singleton<Levels>.Instance.cubes[i, startLine + ii] / 1000;
@@ -706,7 +706,7 @@ public class MultiManager : MonoBehaviour
         btnHide(callBallBtn);
 
 
-        CancelInvoke();
+        CancelInvoke("resetShot");
         resetBallCount.enabled = false;
 
         ballPos.transform.localPosition = new Vector2(firstBall.transform.localPosition.x, -496);
@@ -826,7 +826,7 @@ public class MultiManager : MonoBehaviour
         // ended (c is null). Without the c check, a fast first ball could end the turn mid-volley.
         if (removeBallCount == isShotCount && c == null)
         {
-            CancelInvoke();
+            CancelInvoke("resetShot");
             Invoke("resetShot", 0.3f * Time.timeScale);
         }
     }
@@ -1249,6 +1249,8 @@ public class MultiManager : MonoBehaviour
         isSendReceive = true;
         if (isReplayReceive)
         {
+            // A turn still finishing from the last round must not run on the destroyed board.
+            CancelInvoke();
             foreach (Transform ob in gamePanel.transform)
             {
                 Destroy(ob.gameObject);
@@ -1275,6 +1277,8 @@ public class MultiManager : MonoBehaviour
         isReplayReceive = true;
         if (isSendReceive)
         {
+            // A turn still finishing from the last round must not run on the destroyed board.
+            CancelInvoke();
             foreach (Transform ob in gamePanel.transform)
             {
                 Destroy(ob.gameObject);

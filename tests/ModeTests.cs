@@ -10,11 +10,14 @@ public class ModeTests : Game
     [Fact]
     public void ClassicKeepsItsBestScore()
     {
+        PlayerPrefs.SetInt("firstUndo", 1);
         Launch();
         Do("send TitleManager goAcade");
         Assert.Equal("x   1", Text("ballCountTxt"));
         ShootAtABrick();
-        Do("wait 4");
+        Do("wait 0.3", "send ClassicManager undo");
+        Assert.True(Shown("pausePanel"));
+        Do("key Escape", "wait 4");
         int score = int.Parse(Text("scoreTxt"));
         Assert.True(score > 0);
         while (!Shown("resultPanel")) EmptyTurn("ClassicManager");
@@ -53,7 +56,7 @@ public class ModeTests : Game
         Assert.InRange(Singleton<Levels>.Instance.star_3, 1, 99999);
         Assert.Equal("x100", Text("ballCountTxt"));
         ShootAtABrick();
-        Do("wait 8", "send OneShotManager callBall", "wait 3");
+        Do("wait 2", "send OneShotManager callBall", "tap 360 1000", "wait 3");
         int score = int.Parse(Text("scoreTxt"));
         Assert.True(score > 0);
         Assert.Equal(new[] { score, score }, new[] { int.Parse(Text("bestTxt")), PlayerPrefs.GetInt("oneShotBest") });
@@ -101,7 +104,7 @@ public class ModeTests : Game
         Assert.Contains("REMOVE$1", Room.sent);
         Do("peer REMOVE$4");
         Assert.Equal("4/" + blocks, Count("info_you2"));
-        Do("peer END$WIN", "wait 1");
+        Do("tap 360 1000", "wait 1", "send MultiManager callBall", "peer END$WIN", "wait 1");
         Assert.True(Shown("resultPanel"));
         Assert.Equal("LOSE", Text("winLoseTxt"));
 

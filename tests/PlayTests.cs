@@ -67,6 +67,9 @@ public class PlayTests : Game
         Assert.True(Shown("result_continue"));
         Assert.Equal("50", Text("continueCostTxt"));
         Assert.True(Shown("resultPanel"));
+        typeof(GameManager).GetField("startLine", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(Find("GameManager").GetComponent<GameManager>(), 1);
+        foreach (BRICK brick in Vars.bricksArr.Cast<BRICK>().Where(b => b && b.y < 10).ToList()) brick.remove(brick.hp);
 
         Do("send GameManager continueGame");
         Assert.Contains("ShowMsg", log.ToString());
@@ -130,6 +133,7 @@ public class PlayTests : Game
         Stage(3);
         Do("tap 360 1000", "wait 0.5", "send GameManager undo");
         Assert.True(Vars.pause);
+        Assert.True(Shown("pausePanel"));
         Assert.Contains("ShowMsg", log.ToString());
     }
 

@@ -27,6 +27,8 @@ public class TitleTests : Game
             Vars.snd, Vars.colorNum, Vars.classicBest, Vars.oneShotBest });
         Assert.Equal("250", Text("coinCountTxt"));
         Assert.Equal("buttonicon_sound_02", Find("sndImg").GetComponent<UISprite>().spriteName);
+        Do("key Alpha0");
+        Assert.Equal(250, PlayerPrefs.GetInt("coin"));
     }
 
     [Fact]

@@ -139,6 +139,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.timers.Add(new Engine.Timer(this, methodName, Time.time + time));
         public void CancelInvoke() => Engine.timers.RemoveAll(t => t.owner == this);
+        public void CancelInvoke(string methodName) => Engine.timers.RemoveAll(t => t.owner == this && t.method == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
