@@ -58,8 +58,8 @@ public class AudioManager : Singleton<AudioManager>
         base.transform.position = Vector3.zero;
         // The loaded prefab is instantiated and renamed but not kept in a field. It is not
         // parented to this manager.
-        GameObject original = UnityEngine.Object.Instantiate(Resources.Load("soundSource", typeof(GameObject))) as GameObject;
-        original.name = "soundSource";
+        GameObject soundSource = UnityEngine.Object.Instantiate(Resources.Load("soundSource", typeof(GameObject))) as GameObject;
+        soundSource.name = "soundSource";
         this.emitter = base.transform;
     }
 

@@ -11,7 +11,7 @@ public class ClassicManager : MonoBehaviour
 	float startX = -325;
 	float startY = 310;
 	int startLine = 1;
-	public float aaa = 0;
+	public float fixedShotAngle = 0;
 
 	Vector2 f = new Vector2(0, 0);
 	int score = 0, combo = 0;
@@ -28,7 +28,7 @@ public class ClassicManager : MonoBehaviour
 	private int makeCount = 0;
 	private GameObject makeBrick;
 	private BRICK _makeBrick;
-	int makeType, maekHp;
+	int makeType, makeHp;
 	Vector3 makeBallPos = new Vector3(0, 0, 0);
 	public GameObject point;
 	public GameObject ballPos;
@@ -228,7 +228,7 @@ public class ClassicManager : MonoBehaviour
 				if (numArr[i] > 0)
 				{
 					makeType = numArr[i] / 1000;
-					maekHp = (numArr[i] % 1000);
+					makeHp = (numArr[i] % 1000);
 
 					if (makeType == 1)
 						makeBrick = NGUITools.AddChild(gamePanel, brick_rect);
@@ -248,7 +248,7 @@ public class ClassicManager : MonoBehaviour
 					makeBrick.transform.localPosition = new Vector2(startX + (i * 65), startY - (j * 65));
 					makeBrick.name = "BRICK_" + i + "," + j;
 					_makeBrick = makeBrick.GetComponent<BRICK>();
-					_makeBrick.setHp(maekHp);
+					_makeBrick.setHp(makeHp);
 					_makeBrick.setItem(makeType);
 					_makeBrick.x = i;
 					_makeBrick.y = j;
@@ -347,8 +347,8 @@ public class ClassicManager : MonoBehaviour
 			{
 				shotAngle = 57.29578f * Mathf.Atan2(py - ballPos.transform.localPosition.y, px - ballPos.transform.localPosition.x);
 				shotAngle = Mathf.Clamp(shotAngle, 7, 173);
-				if (aaa != 0)
-					shotAngle = aaa;
+				if (fixedShotAngle != 0)
+					shotAngle = fixedShotAngle;
 
 				guide.checkShow();
 				guide.setAngle(shotAngle, ballPos.transform.localPosition.x);
@@ -445,7 +445,7 @@ public class ClassicManager : MonoBehaviour
 		}
 		else if (speedUpTime == 2)
 		{
-			Time.timeScale = Vars.secondSpeedUTimeScale;
+			Time.timeScale = Vars.secondSpeedUpTimeScale;
 		}
 	}
 
@@ -1581,7 +1581,7 @@ public class ClassicManager : MonoBehaviour
 				if (UNDO_DATA.undoBrick[i, j] > 0)
 				{
 					makeType = UNDO_DATA.undoBrick[i, j] / 1000;
-					maekHp = (UNDO_DATA.undoBrick[i, j] % 1000);
+					makeHp = (UNDO_DATA.undoBrick[i, j] % 1000);
 
 					if (makeType == 1)
 						makeBrick = NGUITools.AddChild(gamePanel, brick_rect);
@@ -1601,7 +1601,7 @@ public class ClassicManager : MonoBehaviour
 					makeBrick.transform.localPosition = new Vector2(startX + (i * 65), startY - (j * 65));
 					makeBrick.name = "BRICK_" + i + "," + j;
 					_makeBrick = makeBrick.GetComponent<BRICK>();
-					_makeBrick.setHp(maekHp);
+					_makeBrick.setHp(makeHp);
 					_makeBrick.setItem(makeType);
 					_makeBrick.x = i;
 					_makeBrick.y = j;

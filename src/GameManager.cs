@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using SA.Common.Pattern;
 
 public class GameManager : MonoBehaviour {
-	public float aaa;
+	public float fixedShotAngle;
 	int score;
 	int combo;
 	List<GameObject> brickArr = new List<GameObject>();
@@ -58,7 +58,7 @@ public class GameManager : MonoBehaviour {
 	GameObject makeBrick;
 	BRICK _makeBrick;
 	int makeType;
-	int maekHp;
+	int makeHp;
 	public GameObject point;
 	public GameObject ballPos;
 
@@ -284,7 +284,7 @@ public class GameManager : MonoBehaviour {
 				if(Singleton<Levels>.Instance.cubes[i,startLine + j] > 0)
 				{
 					makeType = Singleton<Levels>.Instance.cubes[i,startLine + j] / 1000;
-					maekHp = Singleton<Levels>.Instance.cubes[i,startLine + j] % 1000;
+					makeHp = Singleton<Levels>.Instance.cubes[i,startLine + j] % 1000;
 
 					if(makeType == 1)
 					{
@@ -318,7 +318,7 @@ public class GameManager : MonoBehaviour {
 					makeBrick.transform.localPosition = new Vector2(startX + i*65,startY - j * 65);
 					makeBrick.name = "BRICK_"+i + "," + j;
 					_makeBrick = makeBrick.GetComponent<BRICK>();
-					_makeBrick.setHp(maekHp);
+					_makeBrick.setHp(makeHp);
 					_makeBrick.setItem(makeType);
 					_makeBrick.x = i;
 					_makeBrick.y = j;
@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour {
 				if(Singleton<Levels>.Instance.cubes[i,startLine] > 0 && Vars.bricksArr[i,0] == null)
 				{
 					makeType = Singleton<Levels>.Instance.cubes[i,startLine + j] / 1000;
-					maekHp = Singleton<Levels>.Instance.cubes[i,startLine + j] % 1000;
+					makeHp = Singleton<Levels>.Instance.cubes[i,startLine + j] % 1000;
 
 					if(makeType == 1)
 					{
@@ -393,7 +393,7 @@ public class GameManager : MonoBehaviour {
 					makeBrick.transform.localPosition = new Vector2(startX + i*65,startY - j * 65);
 					makeBrick.name = "BRICK_"+i + "," + j;
 					_makeBrick = makeBrick.GetComponent<BRICK>();
-					_makeBrick.setHp(maekHp);
+					_makeBrick.setHp(makeHp);
 					_makeBrick.setItem(makeType);
 					_makeBrick.x = i;
 					_makeBrick.y = j;
@@ -524,9 +524,9 @@ public class GameManager : MonoBehaviour {
 		{
 			shotAngle = (180f / Mathf.PI) * Mathf.Atan2((py - ballPos.transform.localPosition.y),(px - ballPos.transform.localPosition.x));
 			shotAngle = Mathf.Clamp (shotAngle, 7f, 173f);
-			if(aaa!= 0f)
+			if(fixedShotAngle!= 0f)
 			{
-				shotAngle = aaa;
+				shotAngle = fixedShotAngle;
 			}
 			guide.checkShow();
 			guide.setAngle(shotAngle, ballPos.transform.localPosition.x);
@@ -625,7 +625,7 @@ public class GameManager : MonoBehaviour {
 		}
 		else if(speedUpTime == 2)
 		{
-			Time.timeScale = Vars.secondSpeedUTimeScale;
+			Time.timeScale = Vars.secondSpeedUpTimeScale;
 		}
 	}
 
@@ -1297,7 +1297,7 @@ public class GameManager : MonoBehaviour {
 				if(UNDO_DATA.undoBrick[i,j] > 0)
 				{
 					makeType = UNDO_DATA.undoBrick[i,j] / 1000;
-					maekHp = (UNDO_DATA.undoBrick[i,j] % 1000);
+					makeHp = (UNDO_DATA.undoBrick[i,j] % 1000);
 
 					if(makeType == 1)
 					{
@@ -1333,7 +1333,7 @@ public class GameManager : MonoBehaviour {
 					makeBrick.name = "BRICK_"+i + "," + j;
 					_makeBrick = makeBrick.GetComponent<BRICK>();
 					
-					_makeBrick.setHp(maekHp);
+					_makeBrick.setHp(makeHp);
 					_makeBrick.setItem(makeType);
 					_makeBrick.x = i;
 					_makeBrick.y = j;

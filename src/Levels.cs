@@ -35,15 +35,15 @@ public class Levels : Singleton<Levels>
     /// </summary>
     public void cubesInverse()
     {
-        int[,] cubes2 = new int[w, h];
+        int[,] flipped = new int[w, h];
         for (int i = 0; i < w; i++)
         {
             for (int j = 0; j < h; j++)
             {
-                cubes2[i, j] = cubes[i, (h - 1) - j];
+                flipped[i, j] = cubes[i, (h - 1) - j];
             }
         }
-        cubes = cubes2;
+        cubes = flipped;
     }
 
     /// <summary>

@@ -65,12 +65,12 @@ public class NativeManager : Singleton<NativeManager>
     AndroidInAppPurchaseManager.ActionBillingSetupFinished -= OnBillingConnected;
     if(result.IsSuccess){
       AndroidInAppPurchaseManager.Client.RetrieveProducDetails();
-      AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinised;
+      AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinished;
     }
   }
 
-  private void OnRetrieveProductsFinised(BillingResult result) {
-    AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinised;
+  private void OnRetrieveProductsFinished(BillingResult result) {
+    AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
     if(result.IsSuccess){
       isInited = true;
     }

@@ -42,7 +42,7 @@ public class OneShotManager : MonoBehaviour
     BRICK _makeBrick;
     int startLine;//시작라인
     int makeType;//블럭 형태
-    int maekHp;//블럭 목숨
+    int makeHp;//블럭 목숨
 
     //볼 쏠때 사용할 변수
     public GameObject point;//화살표 방향 정할 포인트
@@ -57,7 +57,7 @@ public class OneShotManager : MonoBehaviour
     int shotBallCount;//볼 쏠 갯수
     int isShotCount;//볼 쏘고 갯수
 
-    public float aaa;
+    public float fixedShotAngle;
 
     private void Awake()
     {
@@ -193,7 +193,7 @@ public class OneShotManager : MonoBehaviour
                 if (Singleton<Levels>.Instance.cubes[i, startLine + j] > 0)
                 {
                     makeType = Singleton<Levels>.Instance.cubes[i, startLine + j] / 1000;//블럭 형태 결정 1-9999
-                    maekHp = Singleton<Levels>.Instance.cubes[i, startLine + j] % 1000;//블럭 목숨 결정
+                    makeHp = Singleton<Levels>.Instance.cubes[i, startLine + j] % 1000;//블럭 목숨 결정
 
                     if (makeType == 1)
                     {
@@ -229,7 +229,7 @@ public class OneShotManager : MonoBehaviour
                     makeBrick.name = "BRICK_" + i + "," + j;
 
                     _makeBrick = makeBrick.GetComponent<BRICK>();
-                    _makeBrick.setHp(maekHp);
+                    _makeBrick.setHp(makeHp);
                     _makeBrick.setItem(makeType);
                     _makeBrick.x = i;
                     _makeBrick.y = j;
@@ -375,9 +375,9 @@ public class OneShotManager : MonoBehaviour
             {
                 shotAngle = 57.29578f * Mathf.Atan2((py - ballPos.transform.localPosition.y), (px - ballPos.transform.localPosition.x));//볼이 위치부터 포인트까지의 각도릉 구함
                 shotAngle = Mathf.Clamp(shotAngle, 7, 173);
-                if (aaa != 0)
+                if (fixedShotAngle != 0)
                 {
-                    shotAngle = aaa;
+                    shotAngle = fixedShotAngle;
                 }
                 guide.checkShow();
                 guide.setAngle(shotAngle, ballPos.transform.localPosition.x);
@@ -489,7 +489,7 @@ public class OneShotManager : MonoBehaviour
         }
         else if (speedUpTime == 2)
         {
-            Time.timeScale = Vars.secondSpeedUTimeScale;
+            Time.timeScale = Vars.secondSpeedUpTimeScale;
         }
 
     }

@@ -109,13 +109,13 @@ public class SelectStagePanel : MonoBehaviour {
 
 	public void puchaseCallBack(string str) {
 		string[] strs = str.Split ('-');
-		int xx = System.Convert.ToInt32(strs[0]);
+		int idx = System.Convert.ToInt32(strs[0]);
 		int retx = System.Convert.ToInt32(strs[1]);
-		Debug.Log (xx + "  puchaseComplete");
+		Debug.Log (idx + "  puchaseComplete");
 
 		int getCoin = 0;
 
-		switch (xx) {
+		switch (idx) {
 		case   7: getCoin = 1200;  break;  //1200
 		case   8: getCoin = 2800;  break;  //2800
 		}

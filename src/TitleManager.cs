@@ -413,13 +413,13 @@ public class TitleManager : MonoBehaviour {
 
 	public void puchaseCallBack(string str) {
 		string[] strs = str.Split ('-');
-		int xx = System.Convert.ToInt32(strs[0]);
+		int idx = System.Convert.ToInt32(strs[0]);
 		int retx = System.Convert.ToInt32(strs[1]);
-		Debug.Log (xx + "  puchaseComplete");
+		Debug.Log (idx + "  puchaseComplete");
 		
 		int getCoin = 0;
 
-		switch (xx) {
+		switch (idx) {
 		case   1: getCoin = 300;  break;
 		case   2: getCoin = 550;  break;
 		case   3: getCoin = 1150;  break;

@@ -39,7 +39,7 @@ class Vars
     /// Time scale levels for speeding up play, starting from 1.
     /// </summary>
     public static float firstSpeedUpTimeScale = 1.6f;
-    public static float secondSpeedUTimeScale = 2.2f;
+    public static float secondSpeedUpTimeScale = 2.2f;
     public static GameManager gameManager = null;
     public static OneShotManager oneShotManager = null;
     public static ClassicManager classicManager = null;

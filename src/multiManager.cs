@@ -66,11 +66,11 @@ public class MultiManager : MonoBehaviour
     GameObject makeBrick;
     BRICK _makeBrick;
     int makeType;
-    int maekHp;
+    int makeHp;
 
-    int totlaBlockCount = 0;
-    int totlaRemoveBlockCount = 0;
-    int totlaYouRemoveBlockCount = 0;
+    int totalBlockCount = 0;
+    int totalRemoveBlockCount = 0;
+    int totalYouRemoveBlockCount = 0;
 
 
     public GameObject point;
@@ -294,9 +294,9 @@ public class MultiManager : MonoBehaviour
     }
     void gameInit()
     {
-        totlaBlockCount = 0;
-        totlaRemoveBlockCount = 0;
-        totlaYouRemoveBlockCount = 0;
+        totalBlockCount = 0;
+        totalRemoveBlockCount = 0;
+        totalYouRemoveBlockCount = 0;
 
         isReplayReceive = false;
         isSendReceive = false;
@@ -360,7 +360,7 @@ public class MultiManager : MonoBehaviour
                     }
                     else
                     {
-                        totlaBlockCount++;
+                        totalBlockCount++;
                     }
                 }
             }
@@ -405,7 +405,7 @@ public class MultiManager : MonoBehaviour
                 {
 
                     makeType = Singleton<Levels>.Instance.cubes[i, startLine + ii] / 1000;
-                    maekHp = Singleton<Levels>.Instance.cubes[i, startLine + ii] % 1000;
+                    makeHp = Singleton<Levels>.Instance.cubes[i, startLine + ii] % 1000;
                     if (makeType == 1)
                         makeBrick = NGUITools.AddChild(gamePanel, brick_rect);
                     else if (makeType == 2)
@@ -428,7 +428,7 @@ public class MultiManager : MonoBehaviour
                     makeBrick.name = "BRICK_" + i + "," + ii;
 
                     _makeBrick = makeBrick.GetComponent<BRICK>();
-                    _makeBrick.setHp(maekHp);
+                    _makeBrick.setHp(makeHp);
                     _makeBrick.setItem(makeType);
 
                     _makeBrick.x = i;
@@ -457,8 +457,8 @@ public class MultiManager : MonoBehaviour
 
         Singleton<AudioManager>.Instance.Play(Vars.soundSource.getSnd("snd_gameSet"), 1.0f);
 
-        info_me2.transform.Find("count").GetComponent<UILabel>().text = totlaRemoveBlockCount + "/" + totlaBlockCount;
-        info_you2.transform.Find("count").GetComponent<UILabel>().text = totlaYouRemoveBlockCount + "/" + totlaBlockCount;
+        info_me2.transform.Find("count").GetComponent<UILabel>().text = totalRemoveBlockCount + "/" + totalBlockCount;
+        info_you2.transform.Find("count").GetComponent<UILabel>().text = totalYouRemoveBlockCount + "/" + totalBlockCount;
 
         gameStarted = true;
         gameTime = 120.0f;
@@ -477,7 +477,7 @@ public class MultiManager : MonoBehaviour
                 {
 
                     makeType = Singleton<Levels>.Instance.cubes[i, startLine + ii] / 1000;
-                    maekHp = Singleton<Levels>.Instance.cubes[i, startLine + ii] % 1000;
+                    makeHp = Singleton<Levels>.Instance.cubes[i, startLine + ii] % 1000;
                     if (makeType == 1)
                         makeBrick = NGUITools.AddChild(gamePanel, brick_rect);
                     else if (makeType == 2)
@@ -498,7 +498,7 @@ public class MultiManager : MonoBehaviour
                     makeBrick.name = "BRICK_" + i + "," + ii;
 
                     _makeBrick = makeBrick.GetComponent<BRICK>();
-                    _makeBrick.setHp(maekHp);
+                    _makeBrick.setHp(makeHp);
                     _makeBrick.setItem(makeType);
 
                     _makeBrick.x = i;
@@ -851,7 +851,7 @@ public class MultiManager : MonoBehaviour
         {
             Vars.bricksArr[_thisBrick.x, _thisBrick.y] = null;
 
-            totlaRemoveBlockCount++;
+            totalRemoveBlockCount++;
             GameObject effect = NGUITools.AddChild(gamePanel, popEffect[Vars.colorNum]);
             effect.transform.localPosition = obj.transform.localPosition;
 
@@ -859,15 +859,15 @@ public class MultiManager : MonoBehaviour
             brickArr.Remove(obj);
             Destroy(obj);
 
-            if (totlaRemoveBlockCount == totlaBlockCount)
+            if (totalRemoveBlockCount == totalBlockCount)
                 isClear = true;
 
-            info_me2.transform.Find("count").GetComponent<UILabel>().text = totlaRemoveBlockCount + "/" + totlaBlockCount;
+            info_me2.transform.Find("count").GetComponent<UILabel>().text = totalRemoveBlockCount + "/" + totalBlockCount;
 
 
             // The peer receives the running total rather than a single step, so a missed or
             // repeated message does not skew its count.
-            string str = "REMOVE" + "$" + totlaRemoveBlockCount;
+            string str = "REMOVE" + "$" + totalRemoveBlockCount;
             sendMessage(str);
         }
     }
@@ -880,8 +880,8 @@ public class MultiManager : MonoBehaviour
         // below 0.
         if (!int.TryParse(str, out count) || count < 0)
             return;
-        totlaYouRemoveBlockCount = count;
-        info_you2.transform.Find("count").GetComponent<UILabel>().text = totlaYouRemoveBlockCount + "/" + totlaBlockCount;
+        totalYouRemoveBlockCount = count;
+        info_you2.transform.Find("count").GetComponent<UILabel>().text = totalYouRemoveBlockCount + "/" + totalBlockCount;
     }
     public void removeItem(GameObject obj)
     {
@@ -1223,11 +1223,11 @@ public class MultiManager : MonoBehaviour
             // When time runs out, the player who removed more blocks wins and an equal count is a
             // draw. Each side decides this from its own count and the last count it received.
             Vars.pause = true;
-            if (totlaRemoveBlockCount > totlaYouRemoveBlockCount)
+            if (totalRemoveBlockCount > totalYouRemoveBlockCount)
             {
                 stageClear();
             }
-            else if (totlaRemoveBlockCount < totlaYouRemoveBlockCount)
+            else if (totalRemoveBlockCount < totalYouRemoveBlockCount)
             {
                 gameOver();
             }
