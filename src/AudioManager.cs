@@ -22,7 +22,7 @@ public class AudioManager : Singleton<AudioManager>
     /// Holds one-shot sources only. Entries whose GameObject has been destroyed are removed in
     /// Update, so the list can briefly hold sources that are already gone.
     /// </summary>
-    private List<AudioManager.ClipInfo> _activeAudio;
+    private List<ClipInfo> _activeAudio;
 
     private AudioSource _activeMusic;
 
@@ -54,7 +54,7 @@ public class AudioManager : Singleton<AudioManager>
 
     public void Awake()
     {
-        this._activeAudio = new List<AudioManager.ClipInfo>();
+        this._activeAudio = new List<ClipInfo>();
         base.transform.position = Vector3.zero;
         // The loaded prefab is instantiated and renamed but not kept in a field. It is not
         // parented to this manager.
@@ -90,7 +90,7 @@ public class AudioManager : Singleton<AudioManager>
                 this.SetSource(ref audioSource, clip, volume, false);
                 audioSource.Play();
                 UnityEngine.Object.Destroy(gameObject, clip.length);
-                this._activeAudio.Add(new AudioManager.ClipInfo
+                this._activeAudio.Add(new ClipInfo
                 {
                     source = audioSource,
                     defaultVolume = volume
@@ -108,7 +108,7 @@ public class AudioManager : Singleton<AudioManager>
                 this.SetSource(ref audioSource, clip, volume, false);
                 audioSource.Play();
                 UnityEngine.Object.Destroy(gameObject, clip.length);
-                this._activeAudio.Add(new AudioManager.ClipInfo
+                this._activeAudio.Add(new ClipInfo
                 {
                     source = audioSource,
                     defaultVolume = volume
@@ -126,7 +126,7 @@ public class AudioManager : Singleton<AudioManager>
                 this.SetSource(ref audioSource, clip, volume, false);
                 audioSource.Play();
                 UnityEngine.Object.Destroy(gameObject, clip.length);
-                this._activeAudio.Add(new AudioManager.ClipInfo
+                this._activeAudio.Add(new ClipInfo
                 {
                     source = audioSource,
                     defaultVolume = volume
@@ -162,7 +162,7 @@ public class AudioManager : Singleton<AudioManager>
             this.SetSource(ref audioSource, clip, volume, false);
             audioSource.Play();
             UnityEngine.Object.Destroy(gameObject, clip.length);
-            this._activeAudio.Add(new AudioManager.ClipInfo
+            this._activeAudio.Add(new ClipInfo
             {
                 source = audioSource,
                 defaultVolume = volume
@@ -179,7 +179,7 @@ public class AudioManager : Singleton<AudioManager>
             this.SetSource(ref audioSource, clip, volume, false);
             audioSource.Play();
             UnityEngine.Object.Destroy(gameObject, clip.length);
-            this._activeAudio.Add(new AudioManager.ClipInfo
+            this._activeAudio.Add(new ClipInfo
             {
                 source = audioSource,
                 defaultVolume = volume
@@ -211,7 +211,7 @@ public class AudioManager : Singleton<AudioManager>
         this.SetSource(ref audioSource, clip, volume, false);
         audioSource.Play();
         UnityEngine.Object.Destroy(gameObject, clip.length);
-        this._activeAudio.Add(new AudioManager.ClipInfo
+        this._activeAudio.Add(new ClipInfo
         {
             source = audioSource,
             defaultVolume = volume
@@ -287,7 +287,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         try
         {
-            AudioManager.ClipInfo clipInfo = this._activeAudio.Find((AudioManager.ClipInfo s) => s.source == toStop);
+            ClipInfo clipInfo = this._activeAudio.Find((ClipInfo s) => s.source == toStop);
             UnityEngine.Object.Destroy(clipInfo.source.gameObject);
         }
         catch
@@ -301,43 +301,35 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     public void PauseFX()
     {
-        using (List<AudioManager.ClipInfo>.Enumerator enumerator = this._activeAudio.GetEnumerator())
+        foreach (ClipInfo current in this._activeAudio)
         {
-            while (enumerator.MoveNext())
+            try
             {
-                AudioManager.ClipInfo current = enumerator.Current;
-                try
+                if (current.source != this._activeMusic)
                 {
-                    if (current.source != this._activeMusic)
-                    {
-                        current.source.Pause();
-                    }
+                    current.source.Pause();
                 }
-                catch
-                {
-                }
+            }
+            catch
+            {
             }
         }
     }
 
     public void UnpauseFX()
     {
-        using (List<AudioManager.ClipInfo>.Enumerator enumerator = this._activeAudio.GetEnumerator())
+        foreach (ClipInfo current in this._activeAudio)
         {
-            while (enumerator.MoveNext())
+            try
             {
-                AudioManager.ClipInfo current = enumerator.Current;
-                try
+                // Any non-playing source is restarted, including one that was never paused.
+                if (current.source != this._activeMusic && !current.source.isPlaying)
                 {
-                    // Any non-playing source is restarted, including one that was never paused.
-                    if (current.source != this._activeMusic && !current.source.isPlaying)
-                    {
-                        current.source.Play();
-                    }
+                    current.source.Play();
                 }
-                catch
-                {
-                }
+            }
+            catch
+            {
             }
         }
     }
@@ -399,10 +391,10 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     private void UpdateActiveAudio()
     {
-        List<AudioManager.ClipInfo> list = new List<AudioManager.ClipInfo>();
+        List<ClipInfo> list = new List<ClipInfo>();
         try
         {
-            foreach (AudioManager.ClipInfo current in this._activeAudio)
+            foreach (ClipInfo current in this._activeAudio)
             {
                 if (!current.source)
                 {
@@ -413,9 +405,9 @@ public class AudioManager : Singleton<AudioManager>
         catch
         {
         }
-        foreach (AudioManager.ClipInfo current2 in list)
+        foreach (ClipInfo current in list)
         {
-            this._activeAudio.Remove(current2);
+            this._activeAudio.Remove(current);
         }
     }
 }

@@ -69,7 +69,7 @@ public class BRICK : MonoBehaviour
         }
         // Colour grows linearly with hp from the palette minimum. For example, hp 3 gives minColor
         // + 3 × stepColor, so stronger bricks drift further from the base colour.
-        this.img.color = ColorManager.minColor[Vars.colorNum] + ColorManager.stepColor * (float)this.hp;
+        this.img.color = ColorManager.minColor[Vars.colorNum] + ColorManager.stepColor * this.hp;
     }
 
     /// <summary>
@@ -166,7 +166,7 @@ public class BRICK : MonoBehaviour
                 this.hpTxt.enabled = false;
                 // triggerType is set to -14 or -16 so OnTriggerEnter2D routes to the bounce-up or
                 // hole behaviour. Other codes keep whatever triggerType was set from outside.
-                this.triggerType = 0 - this.type;
+                this.triggerType = -this.type;
                 break;
             case 15:
                 this.anim = this.bomb.GetComponent<Animation>();
@@ -181,7 +181,7 @@ public class BRICK : MonoBehaviour
                 this.holl.color = Color.gray;
                 this.holl.transform.localScale = new Vector3(1f, 1f, 1f);
                 this.hpTxt.enabled = false;
-                this.triggerType = 0 - this.type;
+                this.triggerType = -this.type;
                 break;
             case 22:
                 this.lockImg.enabled = true;
@@ -455,14 +455,10 @@ public class BRICK : MonoBehaviour
     {
         if (colla.CompareTag("BALL"))
         {
-            Vector3 localPosition = colla.transform.localPosition;
-            TRIGGER_VARS.ballx = localPosition.x;
-            Vector3 localPosition2 = colla.transform.localPosition;
-            TRIGGER_VARS.bally = localPosition2.y;
-            Vector3 localPosition3 = base.transform.localPosition;
-            TRIGGER_VARS.brickx = localPosition3.x;
-            Vector3 localPosition4 = base.transform.localPosition;
-            TRIGGER_VARS.bricky = localPosition4.y;
+            TRIGGER_VARS.ballx = colla.transform.localPosition.x;
+            TRIGGER_VARS.bally = colla.transform.localPosition.y;
+            TRIGGER_VARS.brickx = base.transform.localPosition.x;
+            TRIGGER_VARS.bricky = base.transform.localPosition.y;
             int bounce = 0;
             switch (this.triggerType)
             {
@@ -491,35 +487,21 @@ public class BRICK : MonoBehaviour
                     colla.SendMessage("bounce", bounce);
                     this.remove(Vars.power);
                     break;
-                default:
-                    switch (this.triggerType)
-                    {
-                        case -16:
-                            colla.SendMessage("inHole");
-                            this.useInhole();
-                            break;
-                        default:
-                            switch (this.triggerType)
-                            {
-                                case -14:
-                                    colla.SendMessage("bounceUP");
-                                    this.useBounceUp();
-                                    break;
-                                default:
-                                    if (this.triggerType == -20)
-                                    {
-                                        bounce = this.getBounce();
-                                        colla.SendMessage("bounce", bounce);
-                                        this.remove(Vars.power);
-                                    }
-                                    else if (this.triggerType == -10)
-                                    {
-                                        this.useItem();
-                                    }
-                                    break;
-                            }
-                            break;
-                    }
+                case -16:
+                    colla.SendMessage("inHole");
+                    this.useInhole();
+                    break;
+                case -14:
+                    colla.SendMessage("bounceUP");
+                    this.useBounceUp();
+                    break;
+                case -20:
+                    bounce = this.getBounce();
+                    colla.SendMessage("bounce", bounce);
+                    this.remove(Vars.power);
+                    break;
+                case -10:
+                    this.useItem();
                     break;
             }
         }

@@ -345,7 +345,7 @@ public class ClassicManager : MonoBehaviour
 		if (!isShot) {
 			if (point.transform.localPosition.y > ballPos.transform.localPosition.y && point.transform.localPosition.y < 370)
 			{
-				shotAngle = 57.29578f * Mathf.Atan2(py - ballPos.transform.localPosition.y, px - ballPos.transform.localPosition.x);
+				shotAngle = Mathf.Rad2Deg * Mathf.Atan2(py - ballPos.transform.localPosition.y, px - ballPos.transform.localPosition.x);
 				shotAngle = Mathf.Clamp(shotAngle, 7, 173);
 				if (fixedShotAngle != 0)
 					shotAngle = fixedShotAngle;

@@ -670,7 +670,7 @@ public class GameManager : MonoBehaviour {
 		}
 		else
 		{
-			for(int i=0;i<11;i++)
+			for(int i=0;i<gridX;i++)
 			{
 				for(int j=13;j>=0;j--)
 				{
@@ -847,7 +847,7 @@ public class GameManager : MonoBehaviour {
 
 	public void Lazer_V(int y)
 	{
-		for(int i=0;i<11;i ++)
+		for(int i=0;i<gridX;i ++)
 		{
 			if(Vars.bricksArr[i,y] != null)
 			{
@@ -2116,7 +2116,7 @@ public class GameManager : MonoBehaviour {
 		string[] temp = str.Split('-');
 
 		int shopCount = Convert.ToInt32(temp[0]);
-		bool cancel = Convert.ToInt32(temp[1]) != 0 ? true:false;
+		bool cancel = Convert.ToInt32(temp[1]) != 0;
 
 		Singleton<AudioManager>.Instance.Play(Vars.soundSource.getSnd("snd_shopResult"),1f);
 		

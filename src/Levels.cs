@@ -76,8 +76,7 @@ public class Levels : Singleton<Levels>
 
     IEnumerator GetData(string filename)
     {
-        string URL = filename;
-        WWW www = new WWW(URL);
+        WWW www = new WWW(filename);
 
         yield return www;
 

@@ -373,7 +373,7 @@ public class OneShotManager : MonoBehaviour
 
             if (point.transform.localPosition.y > ballPos.transform.localPosition.y && point.transform.localPosition.y < 370)//y값이 볼보다 높지않다면 실행하지 않음
             {
-                shotAngle = 57.29578f * Mathf.Atan2((py - ballPos.transform.localPosition.y), (px - ballPos.transform.localPosition.x));//볼이 위치부터 포인트까지의 각도릉 구함
+                shotAngle = Mathf.Rad2Deg * Mathf.Atan2((py - ballPos.transform.localPosition.y), (px - ballPos.transform.localPosition.x));//볼이 위치부터 포인트까지의 각도릉 구함
                 shotAngle = Mathf.Clamp(shotAngle, 7, 173);
                 if (fixedShotAngle != 0)
                 {
@@ -622,7 +622,7 @@ public class OneShotManager : MonoBehaviour
     List<BRICK> bombArr = new List<BRICK>();
     public void Lazer_V(int y)
     {
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < gridX; i++)
         {
             if (Vars.bricksArr[i, y] != null)
             {
@@ -1347,7 +1347,7 @@ public class OneShotManager : MonoBehaviour
     {
         string[] values = str.Split('-');
         int idx = System.Convert.ToInt32(values[0]);
-        bool isTest = (System.Convert.ToInt32(values[1]) == 0 ? false : true);
+        bool isTest = System.Convert.ToInt32(values[1]) != 0;
         Singleton<AudioManager>.Instance.Play(Vars.soundSource.getSnd("snd_shopResult"), 1.0f);
         Debug.Log(idx + "  " + "puchaseComplete");
         int giveCoin = 0;

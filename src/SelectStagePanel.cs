@@ -77,7 +77,7 @@ public class SelectStagePanel : MonoBehaviour {
 		}
 
 		Debug.Log ("totalY " + (Vars.maxStage / 4 * 170));
-		int y = (int)(curStage-1)/4*170;
+		int y = (curStage-1)/4*170;
 		if (curStage > 4) {
 			y -= 20;
 		}

@@ -18,10 +18,10 @@ public class StarObj : MonoBehaviour
 		starImg_2.color = Color.gray;
 		starImg_3.color = Color.gray;
 
-		float x = (float)Singleton<Levels>.Instance.star_1 / (float)Singleton<Levels>.Instance.star_3 * 234f - 117f;
+		float x = (float)Singleton<Levels>.Instance.star_1 / Singleton<Levels>.Instance.star_3 * 234f - 117f;
 		starImg_1.transform.localPosition = new Vector3 (x, 32f, 0f);
 
-		float y = (float)Singleton<Levels>.Instance.star_2 / (float)Singleton<Levels>.Instance.star_3 * 234f - 117f;
+		float y = (float)Singleton<Levels>.Instance.star_2 / Singleton<Levels>.Instance.star_3 * 234f - 117f;
 		starImg_2.transform.localPosition = new Vector3 (y, 32f, 0f);
 		
 		starImg_3.transform.localPosition = new Vector3 (117f, 32f, 0f);
@@ -38,7 +38,7 @@ public class StarObj : MonoBehaviour
 		if (score < Singleton<Levels>.Instance.star_3 && _score >= Singleton<Levels>.Instance.star_3) {
 			starImg_3.color = Color.white;
 		}
-		fillGuage.fillAmount = (float)_score / (float)Singleton<Levels>.Instance.star_3;
+		fillGuage.fillAmount = (float)_score / Singleton<Levels>.Instance.star_3;
 	}
 
 	public int getStar(int score) {

@@ -625,9 +625,9 @@ public class MultiManager : MonoBehaviour
                 // band do not aim or fire.
                 if (point.transform.localPosition.y < 410)
                 {
-                    // 57.29578 converts radians to degrees. The clamp keeps shots between 7 and
-                    // 173 degrees so they never fly flat along the floor.
-                    shotAngle = 57.29578f * Mathf.Atan2(py - ballPos.transform.localPosition.y, px - ballPos.transform.localPosition.x);
+                    // The clamp keeps shots between 7 and 173 degrees so they never fly flat along
+                    // the floor.
+                    shotAngle = Mathf.Rad2Deg * Mathf.Atan2(py - ballPos.transform.localPosition.y, px - ballPos.transform.localPosition.x);
                     shotAngle = Mathf.Clamp(shotAngle, 7, 173);
                     guide.checkShow();
                     guide.setAngle(shotAngle, ballPos.transform.localPosition.x);
@@ -724,7 +724,7 @@ public class MultiManager : MonoBehaviour
         {
             // Each column is scanned from the bottom row up. A brick can then drop into a cell
             // emptied earlier in the same pass, and each brick moves at most one row per turn.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < gridX; i++)
             {
                 for (int ii = 13; ii >= 0; ii--)
                 {
@@ -953,7 +953,7 @@ public class MultiManager : MonoBehaviour
     }
     public void Lazer_V(int y)
     {
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < gridX; i++)
         {
             if (Vars.bricksArr[i, y] != null)
                 Vars.bricksArr[i, y].remove(1);
