@@ -617,9 +617,9 @@ public class ClassicManager : MonoBehaviour
 		combo += 10;
 		score += combo;
 		scoreTxt.text = score.ToString();
-		GameObject a = NGUITools.AddChild(gamePanel, scoreEff);
-		a.transform.localPosition = obj.transform.localPosition;
-		a.SendMessage("setScore", combo);
+		GameObject scoreEffObj = NGUITools.AddChild(gamePanel, scoreEff);
+		scoreEffObj.transform.localPosition = obj.transform.localPosition;
+		scoreEffObj.SendMessage("setScore", combo);
 	}
 
 	public void removeItem(GameObject obj)
@@ -648,9 +648,9 @@ public class ClassicManager : MonoBehaviour
 
 	public void addBall(GameObject obj)
 	{
-		GameObject a = NGUITools.AddChild(gamePanel, addBallPrefab);
-		a.transform.localPosition = obj.transform.localPosition;
-		addBallList.Add(a);
+		GameObject makeObj = NGUITools.AddChild(gamePanel, addBallPrefab);
+		makeObj.transform.localPosition = obj.transform.localPosition;
+		addBallList.Add(makeObj);
 	}
 
 	public void ballAdd()
@@ -873,10 +873,10 @@ public class ClassicManager : MonoBehaviour
 		List<GameObject> removeList = new List<GameObject>();
 		for (int i = 0; i < length; i++)
 		{
-			int a = (brickArr[i].GetComponent<BRICK>().hp / 3);
-			if (a < 3)
-				a = 3;
-			brickArr[i].GetComponent<BRICK>().hp -= a;
+			int damage = brickArr[i].GetComponent<BRICK>().hp / 3;
+			if (damage < 3)
+				damage = 3;
+			brickArr[i].GetComponent<BRICK>().hp -= damage;
 
 			brickArr[i].GetComponent<BRICK>().hpTxt.text = brickArr[i].GetComponent<BRICK>().hp.ToString();
 
@@ -1624,9 +1624,9 @@ public class ClassicManager : MonoBehaviour
 	}
 	public void puchaseCallBack(string str)
 	{
-		string[] a = str.Split('-');
-		int idx = Convert.ToInt32(a[0]);
-		bool isConsume = Convert.ToInt32(a[1]) != 0;
+		string[] strs = str.Split('-');
+		int idx = Convert.ToInt32(strs[0]);
+		bool isConsume = Convert.ToInt32(strs[1]) != 0;
 
 		Singleton<AudioManager>.Instance.Play(Vars.soundSource.getSnd("snd_shopResult"), 1.0f);
 		UnityEngine.Debug.Log(idx + "  puchaseComplete");

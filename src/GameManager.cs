@@ -85,7 +85,7 @@ public class GameManager : MonoBehaviour {
 	GameObject firstBall;
 
 	Vector3 makeBallPos = new Vector3(0f,0f,0f);
-	int adballNum;
+	int addBallNum;
 
 	List<GameObject> addBallList = new List<GameObject>();
 
@@ -836,7 +836,7 @@ public class GameManager : MonoBehaviour {
 		GameObject makeObj = NGUITools.AddChild(gamePanel,addBallPrefab);
 		makeObj.transform.localPosition = obj.transform.localPosition;
 		addBallList.Add(makeObj);
-		adballNum ++;
+		addBallNum ++;
 	}
 
 	public void ballAdd()
@@ -1189,16 +1189,16 @@ public class GameManager : MonoBehaviour {
 			{
 				if(Vars.bricksArr[i,j] != null)
 				{
-					int ttt = Vars.bricksArr[i,j].type;
-					if(ttt == 22 && Vars.bricksArr[i,j].isOpen)
+					int type = Vars.bricksArr[i,j].type;
+					if(type == 22 && Vars.bricksArr[i,j].isOpen)
 					{
-						ttt = 23;
+						type = 23;
 					}
-					if(ttt == 26 && Vars.bricksArr[i,j].isOpen)
+					if(type == 26 && Vars.bricksArr[i,j].isOpen)
 					{
-						ttt = 27;
+						type = 27;
 					}
-					UNDO_DATA.undoBrick[i,j] = ttt * 1000 + Vars.bricksArr[i,j].hp;
+					UNDO_DATA.undoBrick[i,j] = type * 1000 + Vars.bricksArr[i,j].hp;
 				}
 				else
 				{

@@ -1447,10 +1447,8 @@ public class MultiManager : MonoBehaviour
 
     void SendData(string str)
     {
-        string msg = str;
-
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] buffer = encoding.GetBytes(msg);
+        byte[] buffer = encoding.GetBytes(str);
 
         // Messages are sent reliably because block counts, results and rematch requests must all
         // arrive.

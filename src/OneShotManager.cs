@@ -607,9 +607,9 @@ public class OneShotManager : MonoBehaviour
 
     public void addBall(GameObject obj)
     {
-        GameObject temp = NGUITools.AddChild(gamePanel, addBallPrefab);
-        temp.transform.localPosition = obj.transform.localPosition;
-        addBallList.Add(temp);
+        GameObject makeObj = NGUITools.AddChild(gamePanel, addBallPrefab);
+        makeObj.transform.localPosition = obj.transform.localPosition;
+        addBallList.Add(makeObj);
     }
 
     public void ballAdd()
